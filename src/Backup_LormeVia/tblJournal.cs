@@ -1,0 +1,13 @@
+using System;
+
+namespace Repository
+{
+    public class tblJournal
+    {
+        public int fldId { get; set; }
+        public int tblAnimalfldId { get; set; }
+        public string fldTekst { get; set; }
+        public DateTime fldDate { get; set; }
+        public bool fldOffline { get; set; }
+    }
+}
