@@ -9,7 +9,7 @@ namespace Repository
     public class Repo<T> where T : new()
     {
         private string table;
-        private SqlConnection _Con = new SqlConnection("Data Source=sql.example;Initial Catalog=clinic_db;Persist Security Info=True;User ID=app_user;Password=<password>");
+        private SqlConnection _Con = new SqlConnection(Environment.GetEnvironmentVariable("CLINIC_DB") ?? "Data Source=sql.example;Initial Catalog=clinic_db;Persist Security Info=True;User ID=app_user;Password=<password>");
 
         public Repo()
         {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Globalization;
 using System.Windows;
-using Classes;
-using ClassesPclLib;
 
 
 namespace Repository

@@ -1,4 +1,3 @@
-using Repository.Connection;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -1,4 +1,3 @@
-using Repository.Connection;
 using System;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
@@ -46,7 +45,7 @@ namespace Repository
                 if (reader.Read())
                 {
                     tblUser.fldId = Convert.ToInt32(reader["fldId"]);
-                    tblUser.fldUsername = reader["fldUsername"].ToString();
+                    tblUser.fldUserName = reader["fldUsername"].ToString();
                 }
                 reader.Close();
                 command.Connection.Close();
