@@ -52,6 +52,12 @@ namespace Repository
     {
     }
 
+    public class tblPhone
+    {
+        public int fldId { get; set; }
+        public int tblCustomerfldId { get; set; }
+    }
+
     public class tblAppointments
     {
         public int fldId { get; set; }
