@@ -575,6 +575,10 @@ namespace Repository
                     case FakturaGetType.Date:
                         cmd.Parameters.AddWithValue("@date", date);
                         break;
+                    case FakturaGetType.Week:
+                        cmd.Parameters.AddWithValue("@EnteredBeginDate", FirstDateOfWeekISO8601(ISOWeek.GetYear(date), ISOWeek.GetWeekOfYear(date)));
+                        cmd.Parameters.AddWithValue("@EnteredEndDate", FirstDateOfWeekISO8601(ISOWeek.GetYear(date), ISOWeek.GetWeekOfYear(date)).AddDays(6));
+                        break;
                 }
                 SqlDataReader reader = cmd.ExecuteReader();
                 List<tblFakturaReturn> returnArray = new List<tblFakturaReturn>();
@@ -681,6 +685,10 @@ namespace Repository
                         break;
                     case FakturaGetType.Date:
                         cmd.Parameters.AddWithValue("@date", date);
+                        break;
+                    case FakturaGetType.Week:
+                        cmd.Parameters.AddWithValue("@EnteredBeginDate", FirstDateOfWeekISO8601(ISOWeek.GetYear(date), ISOWeek.GetWeekOfYear(date)));
+                        cmd.Parameters.AddWithValue("@EnteredEndDate", FirstDateOfWeekISO8601(ISOWeek.GetYear(date), ISOWeek.GetWeekOfYear(date)).AddDays(6));
                         break;
                 }
                 SqlDataReader reader = cmd.ExecuteReader();

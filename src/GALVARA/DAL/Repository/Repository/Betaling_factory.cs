@@ -52,7 +52,7 @@ namespace Repository
 
         public tblBetaling GetNewestForFakturaId(int id)
         {
-            using (SqlCommand cmd = new SqlCommand("SELECT TOP 1 tblBetaling.fldId, fldBeloeb, tblFakturaid, tblPayment.fldPayment, fldDate FROM tblBetaling INNER JOIN tblPayment ON tblPayment.fldId = tblBetaling.fldPayment WHERE tblFakturaid = @id ORDER BY fldId DESC", CreateConnection()))
+            using (SqlCommand cmd = new SqlCommand("SELECT TOP 1 tblBetaling.fldId, fldBeloeb, tblFakturaid, tblBetaling.fldPayment, fldDate FROM tblBetaling INNER JOIN tblPayment ON tblPayment.fldId = tblBetaling.fldPayment WHERE tblFakturaid = @id ORDER BY fldId DESC", CreateConnection()))
             {
                 cmd.Parameters.AddWithValue("@id", id);
                 SqlDataReader sdr = cmd.ExecuteReader();
