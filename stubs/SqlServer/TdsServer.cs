@@ -15,7 +15,6 @@ namespace SqlServerStandIn
     {
         private static readonly DateTime BaseDate = new DateTime(1900, 1, 1);
         private readonly SqliteConnection db;
-        private TcpListener listener;
 
         public TdsServer(string schemaFile)
         {
@@ -42,7 +41,7 @@ namespace SqlServerStandIn
         // Listens on 127.0.0.1 (port 0: a free one) and returns the port.
         public int Start(int port)
         {
-            listener = new TcpListener(IPAddress.Loopback, port);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             new Thread(() =>
             {
@@ -439,7 +438,7 @@ namespace SqlServerStandIn
             }
         }
 
-        // Reads an RPC's parameters: their values in the form SQLite stores (see the README of the stand-in).
+        // Reads an RPC's parameters into the form that SQLite stores: DateTime and TimeSpan as text, decimal as double.
         private class Reader
         {
             private readonly byte[] data;
