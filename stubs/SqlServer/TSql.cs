@@ -10,6 +10,7 @@ namespace SqlServerStandIn
     public static class TSql
     {
         private const RegexOptions Options = RegexOptions.IgnoreCase;
+        private static readonly Regex From = new Regex(@"\G\bFROM\b", Options);
 
         public static List<string> Translate(string sql)
         {
@@ -85,7 +86,7 @@ namespace SqlServerStandIn
                     if (c == '(') depth++;
                     else if (c == ')' && --depth < 0) break;
                     else if (c == ',' && depth == 0) commas.Add(end + 1);
-                    else if (depth == 0 && Regex.IsMatch(sql.Substring(end), @"^\bFROM\b", Options) && !char.IsLetterOrDigit(sql[end - 1])) break;
+                    else if (depth == 0 && From.IsMatch(sql, end)) break;
                 }
                 result.Append(sql, done, start - done);
                 commas.Add(end + 1);

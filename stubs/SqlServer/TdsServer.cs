@@ -242,14 +242,8 @@ namespace SqlServerStandIn
                             }
                             using (SqliteDataReader dr = cmd.ExecuteReader())
                             {
-                                if (dr.FieldCount == 0)
-                                {
-                                    reply.Done(done, (ushort)(0x10 | more), Math.Max(dr.RecordsAffected, 0));
-                                }
-                                else
-                                {
-                                    reply.Done(done, (ushort)(0x10 | more), ResultSet(dr, reply));
-                                }
+                                long count = dr.FieldCount == 0 ? Math.Max(dr.RecordsAffected, 0) : ResultSet(dr, reply);
+                                reply.Done(done, (ushort)(0x10 | more), count);
                             }
                         }
                     }
@@ -372,7 +366,7 @@ namespace SqlServerStandIn
             {
                 switch (type)
                 {
-                    case "INT": case "INTEGER": Byte(0x26); Byte(4); break;
+                    case "INT": Byte(0x26); Byte(4); break;
                     case "BIGINT": Byte(0x26); Byte(8); break;
                     case "BIT": Byte(0x68); Byte(1); break;
                     case "DATETIME": case "DATE": Byte(0x6F); Byte(8); break;
@@ -389,7 +383,6 @@ namespace SqlServerStandIn
                 switch (type)
                 {
                     case "INT":
-                    case "INTEGER":
                         if (isNull) { Byte(0); } else { Byte(4); Int(Convert.ToInt32(value)); }
                         break;
                     case "BIGINT":
@@ -411,8 +404,9 @@ namespace SqlServerStandIn
                         decimal number = Math.Round(Convert.ToDecimal(value, CultureInfo.InvariantCulture) * 100m);
                         Byte(17);
                         Byte((byte)(number < 0 ? 0 : 1));
-                        Bytes(new System.Numerics.BigInteger(Math.Abs(number)).ToByteArray(true, false));
-                        Bytes(new byte[16 - new System.Numerics.BigInteger(Math.Abs(number)).GetByteCount(true)]);
+                        byte[] magnitude = new System.Numerics.BigInteger(Math.Abs(number)).ToByteArray(true, false);
+                        Array.Resize(ref magnitude, 16);
+                        Bytes(magnitude);
                         break;
                     case "TIME":
                         if (isNull) { Byte(0); break; }
