@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
@@ -316,7 +317,7 @@ namespace Repository
                     {
                         continue;
                     }
-                    cmd.Parameters.AddWithValue(property.Name, pro.GetType().GetProperty(property.Name).GetValue(pro, null));
+                    cmd.Parameters.AddWithValue(property.Name, pro.GetType().GetProperty(property.Name).GetValue(pro, null) ?? DBNull.Value);
                 }
 
                 int id = Convert.ToInt32(cmd.ExecuteScalar());
@@ -350,7 +351,7 @@ namespace Repository
 
 
 
-                    cmd.Parameters.AddWithValue(property.Name, pro.GetType().GetProperty(property.Name).GetValue(pro, null));
+                    cmd.Parameters.AddWithValue(property.Name, pro.GetType().GetProperty(property.Name).GetValue(pro, null) ?? DBNull.Value);
                 }
 
                 cmd.ExecuteNonQuery();
@@ -372,6 +373,11 @@ namespace Repository
         protected SqlConnection CreateConnection()
         {
             SqlConnection _Con = this._Con;
+            if (_Con.State != ConnectionState.Closed)
+            {
+                // A call that failed before its Close left the connection (and its reader) open.
+                _Con.Close();
+            }
             _Con.Open();
             return _Con;
         }

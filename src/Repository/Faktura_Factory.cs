@@ -24,7 +24,7 @@ namespace Repository
             {
                 command += " ORDER BY fldDate";
             }
-            else if (sort == 2)
+            else
             {
                 command += " ORDER BY fldPrice";
             }
@@ -61,7 +61,7 @@ namespace Repository
         {
             int count = 0;
             string command =
-                "SELECT COUNT(*) AS count FROM tblFaktura LEFT JOIN tblPayment ON tblPaymentfldId = tblPayment.fldId LEFT JOIN tblCustomer ON tblCustomerfldId = tblCustomer.fldId LEFT JOIN tblBetaling ON tblfaktura.fldid = tblBetaling.tblFakturaid";
+                "SELECT COUNT(tblBetaling.fldId) AS count FROM tblFaktura LEFT JOIN tblPayment ON tblPaymentfldId = tblPayment.fldId LEFT JOIN tblCustomer ON tblCustomerfldId = tblCustomer.fldId LEFT JOIN tblBetaling ON tblfaktura.fldid = tblBetaling.tblFakturaid";
             if (type)
             {
                 command += " WHERE fldPrice LIKE @search OR CAST(tblFaktura.fldFakturaNr AS varchar(10)) LIKE @search";
@@ -713,7 +713,7 @@ namespace Repository
 
         public List<tblFakturaReturn> GetFakturasByMonthAndYear(int month, int year)
         {
-            using (SqlCommand cmd = new SqlCommand("SELECT fldFile, tblFaktura.fldDate, tblBetaling.fldDate AS betaling_date, fldPrice, tblFaktura.fldId, fldFakturaNr, tblPayment.fldPayment, fldChecked, tblBetaling.fldBeloeb, tblBetaling.fldRestbeloeb, fldFirstPayment, fldRestbetaling, fldPhone, fldChecked, tblBetaling.fldId AS betalingId FROM tblFaktura LEFT JOIN tblPayment ON tblPaymentfldId = tblPayment.fldid LEFT JOIN tblBetaling ON tblfaktura.fldid = tblBetaling.tblFakturaid LEFT JOIN tblCustomer ON tblCustomerfldId = tblcustomer.fldId  WHERE (MONTH(tblfaktura.fldDate) = @month AND YEAR(tblfaktura.fldDate) = @year) OR (MONTH(tblBetaling.fldDate) = @month AND YEAR(tblBetaling.fldDate) = @year) ORDER BY fldFakturaNr ASC", CreateConnection()))
+            using (SqlCommand cmd = new SqlCommand("SELECT fldFile, tblFaktura.fldDate, tblBetaling.fldDate AS betaling_date, fldPrice, tblFaktura.fldId, fldFakturaNr, tblPayment.fldPayment, tblPayment.fldId AS fldPaymentid, fldChecked, tblBetaling.fldBeloeb, tblBetaling.fldRestbeloeb, fldFirstPayment, fldRestbetaling, fldPhone, fldChecked, tblBetaling.fldId AS betalingId FROM tblFaktura LEFT JOIN tblPayment ON tblPaymentfldId = tblPayment.fldid LEFT JOIN tblBetaling ON tblfaktura.fldid = tblBetaling.tblFakturaid LEFT JOIN tblCustomer ON tblCustomerfldId = tblcustomer.fldId  WHERE (MONTH(tblfaktura.fldDate) = @month AND YEAR(tblfaktura.fldDate) = @year) OR (MONTH(tblBetaling.fldDate) = @month AND YEAR(tblBetaling.fldDate) = @year) ORDER BY fldFakturaNr ASC", CreateConnection()))
             {
                 cmd.Parameters.AddWithValue("@month", month);
                 cmd.Parameters.AddWithValue("@year", year);
@@ -723,7 +723,7 @@ namespace Repository
                 {
                     tblFakturaReturn item = new tblFakturaReturn();
                     item.fldFile = reader["fldFile"].ToString();
-                    item.fldDate = Convert.ToDateTime(reader["betaling_date"]).ToShortDateString();
+                    item.fldDate = Convert.ToDateTime(reader["betaling_date"] == DBNull.Value ? reader["fldDate"] : reader["betaling_date"]).ToShortDateString();
                     item.fldPrice = Convert.ToDecimal(reader["fldPrice"]);
                     item.fldId = Convert.ToInt32(reader["fldId"]);
                     item.fldFakturanr = "F " + $"{reader["fldFakturaNr"]:00000}";
@@ -742,20 +742,21 @@ namespace Repository
                     }
                     else
                     {
-
+                        item.fldPaymentid = Convert.ToInt32(reader["fldPaymentid"].ToString());
 
                         decimal.TryParse(reader["fldRestbeloeb"].ToString(), out fldRestBalance);
                         item.fldRestBetaling = fldRestBalance;
                         item.fldIndbetalt = fldBalance;
                     }
 
-                    item.tblBetalingsid = Convert.ToInt32(reader["betalingId"]);
+                    item.tblBetalingsid = reader["betalingId"] == DBNull.Value ? 0 : Convert.ToInt32(reader["betalingId"]);
 
 
+                    bool firstPayment = reader["fldFirstPayment"] == DBNull.Value || Convert.ToBoolean(reader["fldFirstPayment"]);
                     decimal restbetaling;
                     decimal.TryParse(reader["fldRestbetaling"].ToString(), out restbetaling);
 
-                    if (item.fldPaymentid == 4 || item.fldRestBetaling > 0 || item.fldPrice <= 0 || restbetaling > 0 || !Convert.ToBoolean(reader["fldFirstPayment"]))
+                    if (item.fldPaymentid == 4 || item.fldRestBetaling > 0 || item.fldPrice <= 0 || restbetaling > 0 || !firstPayment)
                     {
                         item.visible = Visibility.Hidden;
                     }
@@ -763,7 +764,7 @@ namespace Repository
                     {
                         item.visible = Visibility.Visible;
                     }
-                    if (Convert.ToBoolean(reader["fldFirstPayment"]))
+                    if (firstPayment)
                     {
                         item.fakturaType = "Faktura";
                     }
@@ -791,7 +792,7 @@ namespace Repository
                 {
                     tblFakturaReturn item = new tblFakturaReturn();
                     item.fldFile = reader["fldFile"].ToString();
-                    item.fldDate = Convert.ToDateTime(reader["betaling_date"]).ToShortDateString();
+                    item.fldDate = Convert.ToDateTime(reader["betaling_date"] == DBNull.Value ? reader["fldDate"] : reader["betaling_date"]).ToShortDateString();
                     item.fldPrice = Convert.ToDecimal(reader["fldPrice"]);
                     item.fldId = Convert.ToInt32(reader["fldId"]);
                     item.fldFakturanr = "F " + $"{reader["fldFakturaNr"]:00000}";
@@ -818,13 +819,14 @@ namespace Repository
                         item.fldIndbetalt = fldBalance;
                     }
 
-                    item.tblBetalingsid = Convert.ToInt32(reader["betalingId"]);
+                    item.tblBetalingsid = reader["betalingId"] == DBNull.Value ? 0 : Convert.ToInt32(reader["betalingId"]);
 
 
+                    bool firstPayment = reader["fldFirstPayment"] == DBNull.Value || Convert.ToBoolean(reader["fldFirstPayment"]);
                     decimal restbetaling;
                     decimal.TryParse(reader["fldRestbetaling"].ToString(), out restbetaling);
 
-                    if (item.fldPaymentid == 4 || item.fldRestBetaling > 0 || item.fldPrice <= 0 || restbetaling > 0 || !Convert.ToBoolean(reader["fldFirstPayment"]))
+                    if (item.fldPaymentid == 4 || item.fldRestBetaling > 0 || item.fldPrice <= 0 || restbetaling > 0 || !firstPayment)
                     {
                         item.visible = Visibility.Hidden;
                     }
@@ -832,7 +834,7 @@ namespace Repository
                     {
                         item.visible = Visibility.Visible;
                     }
-                    if (Convert.ToBoolean(reader["fldFirstPayment"]))
+                    if (firstPayment)
                     {
                         item.fakturaType = "Faktura";
                     }
@@ -862,7 +864,7 @@ namespace Repository
                 {
                     tblFakturaReturn item = new tblFakturaReturn();
                     item.fldFile = reader["fldFile"].ToString();
-                    item.fldDate = Convert.ToDateTime(reader["betaling_date"]).ToShortDateString();
+                    item.fldDate = Convert.ToDateTime(reader["betaling_date"] == DBNull.Value ? reader["fldDate"] : reader["betaling_date"]).ToShortDateString();
                     item.fldPrice = Convert.ToDecimal(reader["fldPrice"]);
                     item.fldId = Convert.ToInt32(reader["fldId"]);
                     item.fldFakturanr = "F " + $"{reader["fldFakturaNr"]:00000}";
@@ -889,13 +891,14 @@ namespace Repository
                         item.fldIndbetalt = fldBalance;
                     }
 
-                    item.tblBetalingsid = Convert.ToInt32(reader["betalingId"]);
+                    item.tblBetalingsid = reader["betalingId"] == DBNull.Value ? 0 : Convert.ToInt32(reader["betalingId"]);
 
 
+                    bool firstPayment = reader["fldFirstPayment"] == DBNull.Value || Convert.ToBoolean(reader["fldFirstPayment"]);
                     decimal restbetaling;
                     decimal.TryParse(reader["fldRestbetaling"].ToString(), out restbetaling);
 
-                    if (item.fldPaymentid == 4 || item.fldRestBetaling > 0 || item.fldPrice <= 0 || restbetaling > 0 || !Convert.ToBoolean(reader["fldFirstPayment"]))
+                    if (item.fldPaymentid == 4 || item.fldRestBetaling > 0 || item.fldPrice <= 0 || restbetaling > 0 || !firstPayment)
                     {
                         item.visible = Visibility.Hidden;
                     }
@@ -903,7 +906,7 @@ namespace Repository
                     {
                         item.visible = Visibility.Visible;
                     }
-                    if (Convert.ToBoolean(reader["fldFirstPayment"]))
+                    if (firstPayment)
                     {
                         item.fakturaType = "Faktura";
                     }
@@ -975,7 +978,8 @@ namespace Repository
                     }
                     else
                     {
-                        item.fldIndbetalt = item.fldPrice;
+                        decimal.TryParse(reader["fldRestbeloeb"].ToString(), out fldRestBalance);
+                        item.fldRestBetaling = fldRestBalance;
                     }
                     item.fldPhone = reader["fldPhone"].ToString();
                     if (item.fldPhone == "")

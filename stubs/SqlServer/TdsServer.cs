@@ -205,14 +205,15 @@ namespace SqlServerStandIn
             for (int i = 0; !r.End; i++)
             {
                 string name = r.Text(r.Byte());
-                r.Byte();
+                byte status = r.Byte();
                 object value = r.Value();
                 if (i == 0)
                 {
                     sql = (string)value;
                 }
-                else if (i > 1)
+                else if (i > 1 && (status & 0x02) == 0)
                 {
+                    // A value sent as 0x02 (default) is not supplied: as on SQL Server, the statement then fails.
                     parameters[name.StartsWith("@") ? name : "@" + name] = value;
                 }
             }

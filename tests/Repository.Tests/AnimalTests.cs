@@ -50,11 +50,12 @@ namespace Repository.Tests
             Animal(Owner("Kx11 Slettet ejer", deleted: true), "Kx11 Emil");
 
             var found = animals.SearchAnimals("kx11");
-            Assert.Equal(new[] { byId, byEkstra, byRace, byName }, found.Select(a => a.fldId).Where(id => id <= byId));
+            Assert.Equal(new[] { byId, byEkstra, byRace, byName }, found.Select(a => a.fldId));
             Assert.Equal(("Kx11 Ejer", owner, "Kx11-77"), (found.First(a => a.fldId == byId).fldCustomerName, found.First(a => a.fldId == byId).tblCustomerfldId, found.First(a => a.fldId == byId).fldAnimalId));
 
             Assert.Equal(new[] { "Alf", "Cato" }, animals.SearchAnimals("Kx11", 1, 2).Select(a => a.fldName));
             Assert.Equal(new[] { "Dino", "Kx11 Bella" }, animals.SearchAnimals("Kx11", 2, 2).Select(a => a.fldName));
+            Assert.Throws<DivideByZeroException>(() => animals.SearchAnimalPageCount("Kx11", 0));
             Assert.Equal(2, animals.SearchAnimalPageCount("Kx11", 2));
             Assert.Equal(1, animals.SearchAnimalPageCount("Kx11 Puddel", 2));
         }

@@ -25,6 +25,7 @@ namespace Repository.Tests
             Appointment(owner, new DateTime(2031, 3, 10), 9);
             Appointment(owner, new DateTime(2031, 3, 2), 9);
             Appointment(owner, new DateTime(2031, 7, 1), 9);
+            Appointment(owner, new DateTime(2032, 3, 3), 9);
 
             CultureInfo culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("da-DK");
@@ -36,7 +37,7 @@ namespace Repository.Tests
             {
                 CultureInfo.CurrentCulture = culture;
             }
-            var month = appointments.GetAppointmentByMonth(3).Where(a => a.fldDate.Year == 2031).ToList();
+            var month = appointments.GetAppointmentByMonth(3, 2031);
             Assert.Equal(5, month.Count);
             Assert.Equal((march2, new TimeSpan(9, 0, 0), "Tid"), (month[1].fldId, month[1].fldTime, month[1].fldText));
             Assert.Contains("2031", appointments.GetYears());

@@ -139,6 +139,9 @@ namespace Repository.Tests
             var dankort = fakturas.SearchFakturaByDateANDPaymentType(day, 0, true, Dankort);
             Assert.Equal((today, "Dankort", 2200m), (dankort.Single().fldId, dankort[0].fldPayment, dankort[0].fldIndbetalt));
             Assert.Empty(fakturas.SearchFakturaByDateANDPaymentType(day, 0, true, 3));
+            int part = Faktura(0, day.AddDays(2), 2400m, Dankort, rest: 400m);
+            var partial = fakturas.SearchFakturaByDateANDPaymentType(day.AddDays(2), 0, true, Dankort);
+            Assert.Equal((part, 2000m, 400m), (partial.Single().fldId, partial[0].fldIndbetalt, partial[0].fldRestBetaling));
         }
 
         [Fact]
@@ -150,6 +153,7 @@ namespace Repository.Tests
             int part = Betaling(jan, new DateTime(2033, 3, 9), 10m, 0m, Kontant);
             int late = Faktura(0, new DateTime(2033, 3, 20), 300m, Kontant);
             Faktura(0, new DateTime(2034, 3, 8), 400m, Kontant);
+            int unpaid = fakturas.Insert(new tblFaktura { fldDate = new DateTime(2033, 3, 25), fldPrice = 500m, tblPaymentfldId = Kontant, fldFakturaNr = fakturas.getnewid() });
 
             Assert.Equal(new[] { late, jan, mar }, fakturas.GetFakturasWithPaging(new DateTime(2033, 5, 5), 1, 3, Faktura_Factory.FakturaGetType.Year).Select(f => f.fldId));
             Assert.Equal(new[] { jan }, fakturas.GetFakturasWithPaging(new DateTime(2033, 5, 5), 2, 3, Faktura_Factory.FakturaGetType.Year).Select(f => f.fldId));
@@ -162,12 +166,14 @@ namespace Repository.Tests
             Assert.Equal(new[] { jan, mar }, fakturas.GetFakturasWithPaging(new DateTime(2033, 3, 10), 1, 10, Faktura_Factory.FakturaGetType.Week).Select(f => f.fldId));
             Assert.Equal(2, fakturas.GetPageCount(new DateTime(2033, 3, 13), Faktura_Factory.FakturaGetType.Week, 1));
 
-            Assert.Equal(new[] { jan, mar, late }, fakturas.GetFakturasByMonthAndYear(3, 2033).Select(f => f.fldId));
-            Assert.Equal(new[] { late, jan, mar, jan }, fakturas.GetFakturasByYear(2033).Select(f => f.fldId));
+            var month = fakturas.GetFakturasByMonthAndYear(3, 2033);
+            Assert.Equal(new[] { jan, mar, late, unpaid }, month.Select(f => f.fldId));
+            Assert.Equal((new DateTime(2033, 3, 25).ToShortDateString(), 0, "Faktura"), (month[3].fldDate, month[3].tblBetalingsid, month[3].fakturaType));
+            Assert.Equal(new[] { late, jan, mar, jan, unpaid }, fakturas.GetFakturasByYear(2033).Select(f => f.fldId));
             var week = fakturas.GetFakturasByWeek(10, 2033);
             Assert.Equal(new[] { jan, mar }, week.Select(f => f.fldId));
             Assert.Equal(("Faktura", Visibility.Visible, 200m), (week[1].fakturaType, week[1].visible, week[1].fldIndbetalt));
-            Assert.Equal(new[] { mar, late }, fakturas.GetFakturasBetween2Dates(new DateTime(2033, 2, 1), new DateTime(2033, 3, 31)).Select(f => f.fldId));
+            Assert.Equal(new[] { mar, late, unpaid }, fakturas.GetFakturasBetween2Dates(new DateTime(2033, 2, 1), new DateTime(2033, 3, 31)).Select(f => f.fldId));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace Repository.Tests
             Repo<tblCustomer> customers = new Repo<tblCustomer>();
             int id = customers.Insert(new tblCustomer { fldName = "Hansen", fldAddress = "Vej 1", fldPhone = "11223344", fldArchived = 1, fldOffline = true });
             tblCustomer customer = customers.Get(id);
-            Assert.Equal(("Hansen", "Vej 1", "11223344", 1, true, false), (customer.fldName, customer.fldAddress, customer.fldPhone, customer.fldArchived, customer.fldOffline, customer.fldDeleted));
+            Assert.Equal(("Hansen", "Vej 1", "11223344", 1, true, false, null), (customer.fldName, customer.fldAddress, customer.fldPhone, customer.fldArchived, customer.fldOffline, customer.fldDeleted, customer.fldEmail));
 
             customer.fldName = "Jensen";
             customers.Update(customer);

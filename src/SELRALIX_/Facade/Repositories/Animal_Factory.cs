@@ -99,7 +99,7 @@ namespace Repository
 
         public List<tblAnimalReturn> SearchAnimals(string search)
         {
-            string sql = "SELECT tblAnimal.fldId, tblCustomerfldId, tblAnimal.fldName, tblCustomer.fldName as fldOwnerName, fldRace, fldAnimalId FROM tblAnimal INNER JOIN tblCustomer ON tblCustomerfldId = tblCustomer.fldId WHERE tblAnimal.fldName LIKE @search OR fldRace LIKE @search OR fldEkstra Like @search OR fldAnimalId LIKE @search ORDER BY fldId DESC";
+            string sql = "SELECT tblAnimal.fldId, tblCustomerfldId, tblAnimal.fldName, tblCustomer.fldName as fldOwnerName, fldRace, fldAnimalId FROM tblAnimal INNER JOIN tblCustomer ON tblCustomerfldId = tblCustomer.fldId WHERE (tblAnimal.fldName LIKE @search OR fldRace LIKE @search OR fldEkstra Like @search OR fldAnimalId LIKE @search) AND tblAnimal.fldDeleted = 0 AND tblCustomer.fldDeleted = 0 ORDER BY fldId DESC";
             using (SqlCommand cmd = new SqlCommand(sql, CreateConnection()))
             {
                 cmd.Parameters.AddWithValue("@search", "%" + search + "%");

@@ -41,12 +41,13 @@ namespace Repository
             return firstMonday.AddDays(weekOfYear * 7);
         }
 
-        public List<tblAppointments> GetAppointmentByMonth(int month)
+        public List<tblAppointments> GetAppointmentByMonth(int month, int year)
         {
-            string sql = "SELECT fldId, fldDate, fldText, fldTime, fldRowNumber, fldCancelled FROM tblAppointments WHERE MONTH(fldDate) = @month ORDER BY fldDate, fldRowNumber ASC, fldTime";
+            string sql = "SELECT fldId, fldDate, fldText, fldTime, fldRowNumber, fldCancelled FROM tblAppointments WHERE MONTH(fldDate) = @month AND YEAR(fldDate) = @year ORDER BY fldDate, fldRowNumber ASC, fldTime";
             using (SqlCommand cmd = new SqlCommand(sql, CreateConnection()))
             {
                 cmd.Parameters.AddWithValue("@month", month);
+                cmd.Parameters.AddWithValue("@year", year);
                 SqlDataReader reader = cmd.ExecuteReader();
                 List<tblAppointments> ret = new List<tblAppointments>();
                 while (reader.Read())

@@ -17,7 +17,7 @@ namespace Repository
             {
                 sql = sql + " ORDER BY fldName";
             }
-            else if (order == 1)
+            else
             {
                 sql = sql + " ORDER BY fldAddress";
             }
@@ -60,7 +60,7 @@ namespace Repository
             {
                 sql = sql + " ORDER BY fldName";
             }
-            else if (order == 1)
+            else
             {
                 sql = sql + " ORDER BY fldAddress";
             }
