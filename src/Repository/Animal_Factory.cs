@@ -22,16 +22,16 @@ namespace Repository
                 List<tblAnimal> ret = new List<tblAnimal>();
                 while (reader.Read())
                 {
-                    tblAnimal dise = new tblAnimal();
-                    dise.fldId = Convert.ToInt32(reader["fldId"]);
-                    dise.fldName = reader["fldName"].ToString();
-                    dise.fldType = reader["fldType"].ToString();
-                    dise.fldRace = reader["fldRace"].ToString();
-                    dise.fldBirthDate = reader["fldBirthDate"].ToString();
-                    dise.fldAnimalId = reader["fldAnimalId"].ToString();
-                    dise.fldEkstra = reader["fldEkstra"].ToString();
-                    dise.fldDeleted = Convert.ToBoolean(reader["fldDeleted"]);
-                    ret.Add(dise);
+                    tblAnimal animal = new tblAnimal();
+                    animal.fldId = Convert.ToInt32(reader["fldId"]);
+                    animal.fldName = reader["fldName"].ToString();
+                    animal.fldType = reader["fldType"].ToString();
+                    animal.fldRace = reader["fldRace"].ToString();
+                    animal.fldBirthDate = reader["fldBirthDate"].ToString();
+                    animal.fldAnimalId = reader["fldAnimalId"].ToString();
+                    animal.fldEkstra = reader["fldEkstra"].ToString();
+                    animal.fldDeleted = Convert.ToBoolean(reader["fldDeleted"]);
+                    ret.Add(animal);
                 }
 
                 reader.Close();
@@ -64,10 +64,10 @@ namespace Repository
                 List<tblAnimal> ret = new List<tblAnimal>();
                 while (reader.Read())
                 {
-                    tblAnimal dise = new tblAnimal();
-                    dise.fldId = Convert.ToInt32(reader["fldId"]);
-                    dise.fldName = reader["fldName"].ToString();
-                    ret.Add(dise);
+                    tblAnimal animal = new tblAnimal();
+                    animal.fldId = Convert.ToInt32(reader["fldId"]);
+                    animal.fldName = reader["fldName"].ToString();
+                    ret.Add(animal);
                 }
 
                 reader.Close();
@@ -107,14 +107,14 @@ namespace Repository
                 List<tblAnimalReturn> ret = new List<tblAnimalReturn>();
                 while (reader.Read())
                 {
-                    tblAnimalReturn dise = new tblAnimalReturn();
-                    dise.fldRace = reader["fldRace"].ToString();
-                    dise.fldName = reader["fldName"].ToString();
-                    dise.tblCustomerfldId = Convert.ToInt32(reader["tblCustomerfldId"]);
-                    dise.fldId = Convert.ToInt32(reader["fldId"]);
-                    dise.fldAnimalId = reader["fldAnimalId"].ToString();
-                    dise.fldCustomerName = reader["fldOwnerName"].ToString();
-                    ret.Add(dise);
+                    tblAnimalReturn animal = new tblAnimalReturn();
+                    animal.fldRace = reader["fldRace"].ToString();
+                    animal.fldName = reader["fldName"].ToString();
+                    animal.tblCustomerfldId = Convert.ToInt32(reader["tblCustomerfldId"]);
+                    animal.fldId = Convert.ToInt32(reader["fldId"]);
+                    animal.fldAnimalId = reader["fldAnimalId"].ToString();
+                    animal.fldCustomerName = reader["fldOwnerName"].ToString();
+                    ret.Add(animal);
                 }
 
                 reader.Close();
@@ -176,14 +176,14 @@ namespace Repository
                 List<tblAnimalReturn> ret = new List<tblAnimalReturn>();
                 while (reader.Read())
                 {
-                    tblAnimalReturn dise = new tblAnimalReturn();
-                    dise.fldRace = reader["fldRace"].ToString();
-                    dise.fldName = reader["fldName"].ToString();
-                    dise.tblCustomerfldId = Convert.ToInt32(reader["tblCustomerfldId"]);
-                    dise.fldId = Convert.ToInt32(reader["fldId"]);
-                    dise.fldAnimalId = reader["fldAnimalId"].ToString();
-                    dise.fldCustomerName = reader["fldOwnerName"].ToString();
-                    ret.Add(dise);
+                    tblAnimalReturn animal = new tblAnimalReturn();
+                    animal.fldRace = reader["fldRace"].ToString();
+                    animal.fldName = reader["fldName"].ToString();
+                    animal.tblCustomerfldId = Convert.ToInt32(reader["tblCustomerfldId"]);
+                    animal.fldId = Convert.ToInt32(reader["fldId"]);
+                    animal.fldAnimalId = reader["fldAnimalId"].ToString();
+                    animal.fldCustomerName = reader["fldOwnerName"].ToString();
+                    ret.Add(animal);
                 }
 
                 reader.Close();

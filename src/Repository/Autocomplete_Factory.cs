@@ -34,11 +34,11 @@ namespace Repository
                 List<tblAutocomplete> ret = new List<tblAutocomplete>();
                 while (reader.Read())
                 {
-                    tblAutocomplete dise = new tblAutocomplete();
-                    dise.fldId = Convert.ToInt32(reader["fldId"]);
-                    dise.fldText = reader["fldText"].ToString();
-                    dise.fldType = Convert.ToInt32(reader["fldType"]);
-                    ret.Add(dise);
+                    tblAutocomplete autocomplete = new tblAutocomplete();
+                    autocomplete.fldId = Convert.ToInt32(reader["fldId"]);
+                    autocomplete.fldText = reader["fldText"].ToString();
+                    autocomplete.fldType = Convert.ToInt32(reader["fldType"]);
+                    ret.Add(autocomplete);
                 }
 
                 reader.Close();

@@ -43,13 +43,13 @@ namespace Repository
                 List<tblFaktura> myList = new List<tblFaktura>();
                 while (reader.Read())
                 {
-                    tblFaktura returnArray = new tblFaktura();
-                    returnArray.fldFile = reader["fldFile"].ToString();
-                    returnArray.fldDate = Convert.ToDateTime(reader["fldDate"].ToString());
-                    returnArray.fldPrice = Convert.ToDecimal(reader["fldPrice"]);
-                    returnArray.fldId = Convert.ToInt32(reader["fldId"]);
-                    returnArray.fldFakturaNr = Convert.ToInt32(reader["fldFakturaNr"]);
-                    myList.Add(returnArray);
+                    tblFaktura faktura = new tblFaktura();
+                    faktura.fldFile = reader["fldFile"].ToString();
+                    faktura.fldDate = Convert.ToDateTime(reader["fldDate"].ToString());
+                    faktura.fldPrice = Convert.ToDecimal(reader["fldPrice"]);
+                    faktura.fldId = Convert.ToInt32(reader["fldId"]);
+                    faktura.fldFakturaNr = Convert.ToInt32(reader["fldFakturaNr"]);
+                    myList.Add(faktura);
                 }
                 reader.Close();
                 cmd.Connection.Close();
@@ -364,12 +364,12 @@ namespace Repository
                     item.fldRestBetaling = fldRestBalance;
 
 
-                    int id2 = 0;
-                    int.TryParse(reader["betalingId"].ToString(), out id2);
-                    if (id2 > 0)
+                    int betalingId = 0;
+                    int.TryParse(reader["betalingId"].ToString(), out betalingId);
+                    if (betalingId > 0)
                     {
                         Betaling_factory bFactory = new Betaling_factory();
-                        item.fldPayment = bFactory.GetPaymentByBetalingsId(id2);
+                        item.fldPayment = bFactory.GetPaymentByBetalingsId(betalingId);
                     }
 
                     returnArray.Add(item);
@@ -428,12 +428,12 @@ namespace Repository
                     item.fldRestBetaling = fldRestBalance;
 
 
-                    int id2 = 0;
-                    int.TryParse(reader["betalingId"].ToString(), out id2);
-                    if (id2 > 0)
+                    int betalingId = 0;
+                    int.TryParse(reader["betalingId"].ToString(), out betalingId);
+                    if (betalingId > 0)
                     {
                         Betaling_factory bFactory = new Betaling_factory();
-                        item.fldPayment = bFactory.GetPaymentByBetalingsId(id2);
+                        item.fldPayment = bFactory.GetPaymentByBetalingsId(betalingId);
                     }
 
                     returnArray.Add(item);
@@ -986,12 +986,12 @@ namespace Repository
                     {
                         item.fldPhone = "N/A";
                     }
-                    int id2 = 0;
-                    int.TryParse(reader["betalingId"].ToString(), out id2);
-                    if (id2 > 0)
+                    int betalingId = 0;
+                    int.TryParse(reader["betalingId"].ToString(), out betalingId);
+                    if (betalingId > 0)
                     {
                         Betaling_factory bFactory = new Betaling_factory();
-                        item.fldPayment = bFactory.GetPaymentByBetalingsId(id2);
+                        item.fldPayment = bFactory.GetPaymentByBetalingsId(betalingId);
                     }
                     returnArray.Add(item);
                 }

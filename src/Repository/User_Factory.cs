@@ -13,11 +13,11 @@ namespace Repository {
                 cmd.Parameters.AddWithValue("@password", HashCode(Password));
 
                 var Reader = cmd.ExecuteReader();
-                var userNyt = Reader.Read();
+                var loggedIn = Reader.Read();
                 Reader.Close();
                 cmd.Connection.Close();
 
-                return userNyt;
+                return loggedIn;
             }
         }
 

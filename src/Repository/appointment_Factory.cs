@@ -277,16 +277,16 @@ namespace Repository
                 List<tblAnimalReturn> ret = new List<tblAnimalReturn>();
                 while (reader.Read())
                 {
-                    tblAnimalReturn dise = new tblAnimalReturn();
-                    dise.fldId = Convert.ToInt32(reader["fldId"]);
-                    dise.fldName = reader["fldName"].ToString();
-                    dise.fldRace = reader["fldRace"].ToString();
-                    dise.fldType = reader["fldType"].ToString();
-                    dise.fldEkstra = reader["fldEkstra"].ToString();
-                    dise.fldBirthDate = reader["fldBirthDate"].ToString();
-                    dise.tblCustomerfldId = Convert.ToInt32(reader["tblCustomerfldId"]);
-                    dise.fldReferenceId = Convert.ToInt32(reader["fldReferenceId"]);
-                    ret.Add(dise);
+                    tblAnimalReturn animal = new tblAnimalReturn();
+                    animal.fldId = Convert.ToInt32(reader["fldId"]);
+                    animal.fldName = reader["fldName"].ToString();
+                    animal.fldRace = reader["fldRace"].ToString();
+                    animal.fldType = reader["fldType"].ToString();
+                    animal.fldEkstra = reader["fldEkstra"].ToString();
+                    animal.fldBirthDate = reader["fldBirthDate"].ToString();
+                    animal.tblCustomerfldId = Convert.ToInt32(reader["tblCustomerfldId"]);
+                    animal.fldReferenceId = Convert.ToInt32(reader["fldReferenceId"]);
+                    ret.Add(animal);
                 }
 
                 reader.Close();

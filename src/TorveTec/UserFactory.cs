@@ -58,20 +58,20 @@ namespace Repository
         //--------------------
         public string HashCode (string pass)
         {
-            string encryptetString = "";
+            string hashString = "";
             try
             {
                 SHA1 sha1 = System.Security.Cryptography.SHA1.Create();
                 ASCIIEncoding encoding = new ASCIIEncoding();
                 sha1.ComputeHash(encoding.GetBytes(pass));
-                encryptetString = Convert.ToBase64String(sha1.Hash);
+                hashString = Convert.ToBase64String(sha1.Hash);
             }
             catch (Exception)
             {
                 throw;
             }
 
-            return encryptetString;
+            return hashString;
         }
     }
 }
