@@ -372,7 +372,6 @@ namespace Repository
 
         protected SqlConnection CreateConnection()
         {
-            SqlConnection _Con = this._Con;
             if (_Con.State != ConnectionState.Closed)
             {
                 // A call that failed before its Close left the connection (and its reader) open.

@@ -129,7 +129,7 @@ namespace Repository
             }
 
 
-            command += ") T where row_number BETWEEN " + start + " AND " + end + ""; 
+            command += ") T where row_number BETWEEN " + start + " AND " + end; 
 
 
             using (SqlCommand cmd = new SqlCommand(command, CreateConnection()))
@@ -255,7 +255,7 @@ namespace Repository
                        "LEFT JOIN tblPayment ON tblPaymentfldId = tblPayment.fldId " +
                        "LEFT JOIN tblCustomer ON tblCustomerfldId = tblCustomer.fldId " +
                        "where tblPaymentfldId = 4 AND fldRestbetaling > 0" +
-                       ") T where row_number BETWEEN " + start + " AND " + end + "";
+                       ") T where row_number BETWEEN " + start + " AND " + end;
             using (SqlCommand cmd = new SqlCommand(command, CreateConnection()))
             {
                 SqlDataReader reader = cmd.ExecuteReader();
@@ -558,7 +558,7 @@ namespace Repository
             }
 
 
-            command += ") T where row_number BETWEEN " + start + " AND " + end + ""; 
+            command += ") T where row_number BETWEEN " + start + " AND " + end; 
 
 
             using (SqlCommand cmd = new SqlCommand(command, CreateConnection()))
@@ -1005,7 +1005,7 @@ namespace Repository
         {
             using (SqlCommand cmd = new SqlCommand("SELECT fldFile, fldDate, fldPrice, fldId, fldFakturaNr FROM tblFaktura WHERE fldDate >= @from AND fldDate <= @to ORDER BY fldId", CreateConnection()))
             {
-                cmd.Parameters.AddWithValue("@from", @from);
+                cmd.Parameters.AddWithValue("@from", from);
                 cmd.Parameters.AddWithValue("@to", to);
                 SqlDataReader reader = cmd.ExecuteReader();
                 List<tblFaktura> returnArray = new List<tblFaktura>();

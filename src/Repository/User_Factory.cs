@@ -23,19 +23,10 @@ namespace Repository {
 
         public string HashCode(string pass)
         {
-            string hashString = "";
-            try
-            {
-                SHA1 x = SHA1.Create();
-                byte[] bs = new ASCIIEncoding().GetBytes(pass);
-                x.ComputeHash(bs);
-                hashString = Convert.ToBase64String(x.Hash);
-
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            SHA1 sha1 = SHA1.Create();
+            byte[] bs = new ASCIIEncoding().GetBytes(pass);
+            sha1.ComputeHash(bs);
+            string hashString = Convert.ToBase64String(sha1.Hash);
 
             return hashString;
         }

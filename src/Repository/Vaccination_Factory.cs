@@ -38,11 +38,11 @@ namespace Repository
 
                         if (DateTime.Now.Date >= vaccination.fldDate.Date && !send)
                         {
-                            vaccination.fldSentBool = (Visibility.Visible);
+                            vaccination.fldSentBool = Visibility.Visible;
                         }
                     else
                         {
-                            vaccination.fldSentBool=(Visibility.Hidden);
+                            vaccination.fldSentBool = Visibility.Hidden;
                         }
 
                     vaccination.fldSent = sent;

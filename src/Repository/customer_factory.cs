@@ -265,7 +265,7 @@ namespace Repository
                 while (sdr.Read())
                 {
                     tblCustomer obj = new tblCustomer();
-                    obj.fldId = Convert.ToInt32((sdr["fldId"]));
+                    obj.fldId = Convert.ToInt32(sdr["fldId"]);
                     obj.fldName = sdr["fldName"].ToString();
                     obj.fldAddress = sdr["fldAddress"].ToString();
                     obj.fldEmail = sdr["fldEmail"].ToString();

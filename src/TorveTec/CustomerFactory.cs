@@ -1,4 +1,3 @@
-using Repository.Connection;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -95,9 +94,9 @@ namespace Repository
             orderBy = "fldName";
 
             string sqlQuery = "SELECT * FROM (select row_number() over(";
-            sqlQuery += "ORDER BY " + orderBy + "";
+            sqlQuery += "ORDER BY " + orderBy;
             sqlQuery += ") as row_number, fldId, fldName, fldPostalCity, fldPhone, fldAddress FROM tblCustomer " +
-                "WHERE fldName LIKE @search OR fldPostalCity LIKE @search OR fldPhone LIKE @search) T where row_number BETWEEN " + start + " AND " + slut + "";
+                "WHERE fldName LIKE @search OR fldPostalCity LIKE @search OR fldPhone LIKE @search) T where row_number BETWEEN " + start + " AND " + slut;
       
             using (SqlCommand command = new SqlCommand(sqlQuery, CreateConnection()))
             {

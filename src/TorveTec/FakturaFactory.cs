@@ -1,4 +1,3 @@
-using Repository.Connection;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -162,9 +161,9 @@ namespace Repository
             orderBy = "fldId DESC";
              
             string sqlQuery = "SELECT * FROM (select row_number() over(";
-            sqlQuery += "ORDER BY " + orderBy + "";
+            sqlQuery += "ORDER BY " + orderBy;
             sqlQuery += ") as row_number, fldId, fldDate, fldFakturaNr, fldRegistrationNumber, fldCarbrand, fldFaktura, fldPrice, " +
-                "fldName, fldPhone, fldPayment from tblFaktura) T where row_number BETWEEN " + start + " AND " + slut + "";
+                "fldName, fldPhone, fldPayment from tblFaktura) T where row_number BETWEEN " + start + " AND " + slut;
            
             using (SqlCommand command = new SqlCommand(sqlQuery, CreateConnection()))
             {
@@ -351,9 +350,9 @@ namespace Repository
             orderBy = "fldId DESC";
              
             string sqlQuery = "SELECT * FROM (select row_number() over(";
-            sqlQuery += "ORDER BY " + orderBy + "";
+            sqlQuery += "ORDER BY " + orderBy;
             sqlQuery += ") as row_number, fldId, fldDate, fldFakturaNr, fldRegistrationNumber, fldCarbrand, fldFaktura, fldPrice, " +
-                "tblCustomerId, fldName, fldPhone, fldPayment FROM tblFaktura WHERE fldName LIKE @search OR fldFakturaNr LIKE @search) T where row_number BETWEEN " + start + " AND " + slut + "";
+                "tblCustomerId, fldName, fldPhone, fldPayment FROM tblFaktura WHERE fldName LIKE @search OR fldFakturaNr LIKE @search) T where row_number BETWEEN " + start + " AND " + slut;
  
             using (SqlCommand command = new SqlCommand(sqlQuery, CreateConnection()))
             {
@@ -442,9 +441,9 @@ namespace Repository
                 orderBy = "fldId DESC";
              
                 string sqlQuery = "SELECT * FROM (select row_number() over(";
-                sqlQuery += "ORDER BY " + orderBy + "";
+                sqlQuery += "ORDER BY " + orderBy;
                 sqlQuery += ") as row_number, fldId, fldDate, fldFakturaNr, fldRegistrationNumber, fldCarbrand, fldFaktura, fldPrice, " +
-                    "tblCustomerId, fldName, fldPhone, fldPayment FROM tblFaktura WHERE fldDate = @date) T where row_number BETWEEN " + start + " AND " + slut + "";
+                    "tblCustomerId, fldName, fldPhone, fldPayment FROM tblFaktura WHERE fldDate = @date) T where row_number BETWEEN " + start + " AND " + slut;
   
                 using (SqlCommand command = new SqlCommand(sqlQuery, CreateConnection()))
                 {

@@ -58,18 +58,10 @@ namespace Repository
         //--------------------
         public string HashCode (string pass)
         {
-            string hashString = "";
-            try
-            {
-                SHA1 sha1 = System.Security.Cryptography.SHA1.Create();
-                ASCIIEncoding encoding = new ASCIIEncoding();
-                sha1.ComputeHash(encoding.GetBytes(pass));
-                hashString = Convert.ToBase64String(sha1.Hash);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            SHA1 sha1 = SHA1.Create();
+            ASCIIEncoding encoding = new ASCIIEncoding();
+            sha1.ComputeHash(encoding.GetBytes(pass));
+            string hashString = Convert.ToBase64String(sha1.Hash);
 
             return hashString;
         }
